@@ -57,7 +57,8 @@ public static class Example
 		foreach (Transform screen in GameObject.Find("Canvas").transform)
 			if (screen.gameObject.activeSelf) Console.WriteLine("  [" + screen.gameObject.name + "]" + Describe(screen));
 		var chest = GameObject.Find("Chest").transform.Cast<Transform>().Skip(1).Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name);
-		Console.WriteLine("  blocks " + GameObject.FindGameObjectsWithTag("StackBlock").Length + ", ragdolls " + GameObject.Find("RagdollMaster").transform.childCount + " " + string.Join(" ", chest));
+		Console.WriteLine("  blocks " + GameObject.FindGameObjectsWithTag("StackBlock").Length + ", ragdolls " + GameObject.Find("RagdollMaster").transform.childCount
+			+ ", camera height " + Camera.main.transform.position.y.ToString("F2") + " " + string.Join(" ", chest));
 	}
 
 	static string Describe(Transform node)
@@ -138,7 +139,7 @@ public static class Example
 		var camMaster = Make("CamMaster", null, 0, 0, 0);
 		camMaster.AddComponent<Spinner>().speed = 0.05f;
 		var camera = Make("Main Camera", camMaster, 0, 3.5f, -5.5f, "MainCamera");
-		camera.transform.localEulerAngles = new Vector3(20, 0, 0);
+		camera.transform.localEulerAngles = new Vector3(10, 0, 0);
 		camera.AddComponent<Camera>();
 		controller.camMaster = camMaster;
 		controller.activator = Hide(Box(Make("Activator", camMaster, 0, 0.7f, 0), 2, 1.2f, 2, true));

@@ -115,8 +115,8 @@ public class GameTests
 		var fired = controller.newGuy;
 		var part = controller.ragdollRigidbodies[0].transform;
 		var from = part.position;
-		Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(540, 820, 0)), out var hit);
-		Engine.Tap(540, 820);
+		Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(540, 500, 0)), out var hit);
+		Engine.Tap(540, 500);
 		Engine.Frame();
 		var cannon = controller.cannon.transform.position;
 		var push = (hit.point - cannon) + (controller.sidePos.transform.position - cannon) * 0.05f + (controller.topPos.transform.position - cannon) * 0.5f;
@@ -254,7 +254,7 @@ public class GameTests
 		Assert.True(controller.newGuy != null);
 		controller.ragdollRigidbodies[1].transform.position = controller.ragdollSpawn.transform.position;
 		var fired = controller.newGuy;
-		Engine.Tap(540, 820);
+		Engine.Tap(540, 500);
 		Put(controller.ragdollRigidbodies[1].gameObject, GameObject.Find("Death"));
 		Assert.True(fired == null);
 	}
