@@ -25,7 +25,6 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 		internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-		public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 	}
 
 	// A rotation as a 3x3 matrix, row by row.
