@@ -26,7 +26,7 @@ public static class Example
 			else if (words[0] == "wait" && words.Length == 2) Engine.Run(Number(words[1]));
 			else if (words[0] == "reset")
 			{
-				GameObject.Find("Controller").GetComponent<Controller>().Reset();
+				controller.GetComponent<Controller>().Reset();
 				Engine.Frame();
 			}
 			else
