@@ -119,6 +119,12 @@ namespace UnityEngine
 		public static GameObject Find(string name) => Engine.Live().FirstOrDefault(g => g.name == name);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tag == tag).ToArray();
 
+		// Calls a message on every behaviour of this object.
+		internal void SendMessage(string message, params object[] args)
+		{
+			foreach (var behaviour in components.OfType<MonoBehaviour>().ToArray()) behaviour.Call(message, args);
+		}
+
 		// Awake runs once, when the object is first active in the hierarchy; a scene being built wakes when it is done.
 		internal static void Wake(GameObject root)
 		{

@@ -107,8 +107,8 @@ namespace UnityEngine
 			foreach (var (a, b) in contacts)
 				if (!now.Contains((a, b)) && live.Contains(a) && live.Contains(b) && (a.isTrigger || b.isTrigger) && HasBody(a, b))
 				{
-					Send(a, "OnTriggerExit", b);
-					Send(b, "OnTriggerExit", a);
+					a.gameObject.SendMessage("OnTriggerExit", b);
+					b.gameObject.SendMessage("OnTriggerExit", a);
 				}
 			contacts = now;
 		}
@@ -128,14 +128,14 @@ namespace UnityEngine
 			if (a.isTrigger || b.isTrigger)
 			{
 				if (!HasBody(a, b)) return;
-				Send(a, "OnTriggerEnter", b);
-				Send(b, "OnTriggerEnter", a);
+				a.gameObject.SendMessage("OnTriggerEnter", b);
+				b.gameObject.SendMessage("OnTriggerEnter", a);
 			}
 			else if (Physical(a) || Physical(b))
 			{
 				if (Physical(a) && Physical(b)) Trade(a.GetComponent<Rigidbody>(), b.GetComponent<Rigidbody>());
-				Send(a, "OnCollisionEnter", new Collision { gameObject = b.gameObject });
-				Send(b, "OnCollisionEnter", new Collision { gameObject = a.gameObject });
+				a.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = b.gameObject });
+				b.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = a.gameObject });
 			}
 		}
 
@@ -148,11 +148,6 @@ namespace UnityEngine
 			float impulse = 2 * closing / (a.mass + b.mass);
 			a.velocity = a.velocity - normal * (impulse * b.mass);
 			b.velocity = b.velocity + normal * (impulse * a.mass);
-		}
-
-		static void Send(Collider to, string message, object other)
-		{
-			foreach (var behaviour in to.gameObject.components.OfType<MonoBehaviour>().ToArray()) behaviour.Call(message, other);
 		}
 
 		// The nearest solid collider on the ray.

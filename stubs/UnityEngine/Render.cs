@@ -56,7 +56,7 @@ namespace UnityEngine
 			float from = time;
 			time += Time.deltaTime;
 			foreach (var clipEvent in events.Where(e => e.state == state && e.time >= from && e.time < time).ToArray())
-				foreach (var behaviour in gameObject.components.OfType<MonoBehaviour>().ToArray()) behaviour.Call(clipEvent.method);
+				gameObject.SendMessage(clipEvent.method);
 		}
 	}
 }
