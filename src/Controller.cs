@@ -370,7 +370,7 @@ public class Controller : MonoBehaviour {
 			// This shuffles the layers so that each bomb goes into a different layer. levelBombs
 			// must not exceed the number of "Stack" objects.
 			for(int i = stackLayers.Length - 1 ; i > 0 ; i--){
-				var rand = Random.Range(0,i);
+				var rand = Random.Range(0,i+1);
 				var temp = stackLayers[i];
 				stackLayers[i] = stackLayers[rand];
 				stackLayers[rand] = temp;
@@ -434,7 +434,7 @@ public class Controller : MonoBehaviour {
 				bool finished = false;
 				while(!finished && heightToMove > 1) {
 					heightToMove--;
-					iTween.MoveTo(camMaster,iTween.Hash("y",camMaster.transform.position.y - 0.45f,"time",0.2f,"easetype",iTween.EaseType.linear));
+					iTween.MoveTo(camMaster,iTween.Hash("y",camMaster.transform.position.y - 0.43f,"time",0.2f,"easetype",iTween.EaseType.linear));
 					iTween.ScaleTo(sheathMaster,iTween.Hash("y",sheathMaster.transform.localScale.y - 1.1125f,"time",0.2f,"easetype",iTween.EaseType.linear));
 					yield return new WaitForSeconds(0.2f);
 					if(heightDetector.GetComponent<HeightDetector>().total > 2) {

@@ -92,6 +92,15 @@ public class GameTests
 		Assert.Equal(new[] { controller.bombMaterial }, Blocks().Where(b => b.GetComponent<StackBlock>().bomb).Select(b => b.GetComponent<StackBlock>().model.GetComponent<Renderer>().material));
 		Assert.False(controller.startScreen.activeSelf);
 		Assert.True(controller.gamePlayScreen.activeSelf);
+		// With two layers and one bomb, the shuffle gives the bomb to either layer.
+		var layersWithTheBomb = Enumerable.Range(0, 20).Select(run =>
+		{
+			Launch(3).levelLayers[3] = 2;
+			Engine.Tap(540, 960);
+			Engine.Run(0.5f);
+			return GameObject.FindGameObjectsWithTag("Stack").Select(layer => layer.transform.Cast<Transform>().Any(b => b.GetComponent<StackBlock>().bomb)).ToList().IndexOf(true);
+		});
+		Assert.Equal(new[] { 0, 1 }, layersWithTheBomb.Distinct().OrderBy(i => i));
 	}
 
 	[Fact]
@@ -210,7 +219,7 @@ public class GameTests
 		foreach (var block in Blocks().Where(b => b.transform.position.y > 3)) block.transform.position = new Vector3(100, 0, 0);
 		Engine.Run(1.5f);
 		Assert.Equal(1, controller.heightToMove);
-		Assert.Equal(4 * 0.43f - 3 * 0.45f, controller.camMaster.transform.position.y, 3);
+		Assert.Equal(4 * 0.43f - 3 * 0.43f, controller.camMaster.transform.position.y, 3);
 		Assert.False(controller.sheathDeath.activeSelf);
 		Assert.Equal(0, controller.sheathMaster.transform.localScale.y, 3);
 	}
