@@ -17,12 +17,11 @@ public class Activator : UnityEngine.MonoBehaviour
 	}
 	public virtual void OnTriggerEnter(UnityEngine.Collider other)
 	{
-		bool y = true;
 		// StackBlock objects need a Rigidbody here; only a kinematic one is switched to fall under
 		// physics.
-		if (other.tag == "StackBlock" && ((UnityEngine.Rigidbody) other.GetComponent(typeof(UnityEngine.Rigidbody))).isKinematic == y)
+		if (other.tag == "StackBlock" && other.GetComponent<UnityEngine.Rigidbody>().isKinematic)
 		{
-			((UnityEngine.Rigidbody) other.GetComponent(typeof(UnityEngine.Rigidbody))).isKinematic = false;
+			other.GetComponent<UnityEngine.Rigidbody>().isKinematic = false;
 		}
 	}
 	public virtual void OnCollisionEnter2D(UnityEngine.Collision2D coll)

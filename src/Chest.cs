@@ -31,7 +31,7 @@ public class Chest : UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual void ClearBoard()
 	{
-		((Controller) controller.GetComponent(typeof(Controller))).ClearBoard();
+		controller.GetComponent<Controller>().ClearBoard();
 	}
 	/// <summary>
 	/// Reveals gems, confetti after 0.75 s, the win message after another 1 s, then enables
@@ -45,6 +45,6 @@ public class Chest : UnityEngine.MonoBehaviour
 		yield return new UnityEngine.WaitForSeconds(1.0f);
 		this.youWin.active = true;
 		yield return new UnityEngine.WaitForSeconds(1.0f);
-		((Controller) controller.GetComponent(typeof(Controller))).tapToPlay = true;
+		controller.GetComponent<Controller>().tapToPlay = true;
 	}
 }

@@ -27,10 +27,10 @@ public class RagdollDeath : MonoBehaviour
 	// Either death tag kills the ragdoll, but only while this body is non-kinematic; destroying
 	// myparent removes the whole ragdoll with this child.
 	if (other.tag == "Death" || other.tag == "DeathInside")
-	if (!(((Rigidbody) GetComponent(typeof(Rigidbody))).isKinematic))
+	if (!GetComponent<Rigidbody>().isKinematic)
 	{
 	//http://answers.unity3d.com/questions/1001084/force-component-to-call-its-awake-function.html
-	((Ragdoll) myparent.GetComponent(typeof(Ragdoll))).dead = true;
+	myparent.GetComponent<Ragdoll>().dead = true;
 	Destroy(myparent);
 	}
 	}

@@ -22,31 +22,31 @@ public class StackBlock : MonoBehaviour
 	{
 	//counter ++
 	controller = GameObject.Find("Controller");
-	((Controller) controller.GetComponent(typeof(Controller))).pointsTotal++;
-	((Controller) controller.GetComponent(typeof(Controller))).pointsRemaining++;
-	boomForce = ((Controller) controller.GetComponent(typeof(Controller))).boomForce;
+	controller.GetComponent<Controller>().pointsTotal++;
+	controller.GetComponent<Controller>().pointsRemaining++;
+	boomForce = controller.GetComponent<Controller>().boomForce;
 	}
 
 	public virtual void Start()
 	{
 	//http://answers.unity3d.com/questions/5487/how-to-play-with-controller-prefabs-variables-and.html
-	int n = ((Controller) controller.GetComponent(typeof(Controller))).playerLevel;
+	int n = controller.GetComponent<Controller>().playerLevel;
 	// Levels past the end of levelHeavyRatio reuse its last entry.
-	if ((n) >= (((Controller) controller.GetComponent(typeof(Controller))).levelHeavyRatio.Length))
+	if (n >= controller.GetComponent<Controller>().levelHeavyRatio.Length)
 	{
-	n = ((Controller) controller.GetComponent(typeof(Controller))).levelHeavyRatio.Length - 1;
+	n = controller.GetComponent<Controller>().levelHeavyRatio.Length - 1;
 	}
 	else
 	{
-	n = ((Controller) controller.GetComponent(typeof(Controller))).playerLevel;
+	n = controller.GetComponent<Controller>().playerLevel;
 	}
 	// Integer Range excludes the max, so a ratio of 4 makes one block in four heavy. Bombs never
 	// turn heavy.
-	int num = UnityEngine.Random.Range(0, ((Controller) controller.GetComponent(typeof(Controller))).levelHeavyRatio[n]);
+	int num = Random.Range(0, controller.GetComponent<Controller>().levelHeavyRatio[n]);
 	if (num == 0 && bomb != true)
 	{
-	((Renderer) model.GetComponent(typeof(Renderer))).material = ((Controller) controller.GetComponent(typeof(Controller))).heavyMaterial;
-	((Rigidbody) GetComponent(typeof(Rigidbody))).mass = (float) 15;
+	model.GetComponent<Renderer>().material = controller.GetComponent<Controller>().heavyMaterial;
+	GetComponent<Rigidbody>().mass = 15;
 	}
 	}
 
@@ -63,25 +63,25 @@ public class StackBlock : MonoBehaviour
 	// then destroys, and Score reports without destroying.
 	if (other.tag == "Death")
 	{
-	if (!(((Rigidbody) GetComponent(typeof(Rigidbody))).isKinematic))
+	if (!GetComponent<Rigidbody>().isKinematic)
 	{
 	Destroy(gameObject);
 	}
 	}
 	else if (other.tag == "DeathInside")
 	{
-	if (!(((Rigidbody) GetComponent(typeof(Rigidbody))).isKinematic))
+	if (!GetComponent<Rigidbody>().isKinematic)
 	{
 	//http://answers.unity3d.com/questions/5487/how-to-play-with-controller-prefabs-variables-and.html
-	((Controller) controller.GetComponent(typeof(Controller))).DeadBlock(gameObject);
+	controller.GetComponent<Controller>().DeadBlock(gameObject);
 	Destroy(gameObject);
 	}
 	}
 	else if (other.tag == "Score")
 	{
-	if (!(((Rigidbody) GetComponent(typeof(Rigidbody))).isKinematic))
+	if (!GetComponent<Rigidbody>().isKinematic)
 	{
-	((Controller) controller.GetComponent(typeof(Controller))).DeadBlock(gameObject);
+	controller.GetComponent<Controller>().DeadBlock(gameObject);
 	}
 	}
 	}
@@ -91,30 +91,30 @@ public class StackBlock : MonoBehaviour
 	//http://answers.unity3d.com/questions/264888/adding-force-inside-area-oncollisionenter.html
 	if (collision.gameObject.tag == "Ragdoll" && bomb)
 	{
-	if (((Controller) controller.GetComponent(typeof(Controller))).playerLevel == 2)
+	if (controller.GetComponent<Controller>().playerLevel == 2)
 	{
-	((Controller) controller.GetComponent(typeof(Controller))).FTUE[2].active = false; //When bomb explodes
+	controller.GetComponent<Controller>().FTUE[2].active = false; //When bomb explodes
 	}
 
 	//Find distance between camera and bomb block
-	float num = Vector3.Distance((Vector3) transform.position, (Vector3) UnityEngine.Camera.main.transform.position);
-	print((object) ("VECTOR IS " + num));
+	float num = Vector3.Distance(transform.position, Camera.main.transform.position);
+	print("VECTOR IS " + num);
 	//Diamond = 3.5 , ball = 5.8, splash 12, double explo = 17.6
-	if (!(markedForBomb))
+	if (!markedForBomb)
 	{
 	markedForBomb = true; //so BoomGuy is called only once
 	// Only bombs closer than 6 units to the camera call BoomGuy.
-	if (!(num >= (float) 6))
+	if (num < 6)
 	{
-	((Controller) controller.GetComponent(typeof(Controller))).BoomGuy();
+	controller.GetComponent<Controller>().BoomGuy();
 	}
 	}
-	GameObject explosion = (GameObject) UnityEngine.Object.Instantiate((Object) ((Controller) controller.GetComponent(typeof(Controller))).explosion, null, false);
+	GameObject explosion = (GameObject) Instantiate(controller.GetComponent<Controller>().explosion, null, false);
 		
 	//explosion spawnIn...
 	explosion.transform.position = transform.position;
 	// Only StackBlocks within 1 unit are pushed, directly away from the bomb.
-	Collider[] array = Physics.OverlapSphere((Vector3) transform.position, (float) 1);
+	Collider[] array = Physics.OverlapSphere(transform.position, 1);
 	int num2 = 0;
 	Collider[] array2 = array;
 	int length = array2.Length;
@@ -125,22 +125,22 @@ public class StackBlock : MonoBehaviour
 			Vector3 v = (array2[num2].gameObject.transform.position - transform.position);
 			// A bomb 1 unit below the camera gives 3.5 - 0.2 = 3.3. Higher bombs push less, and
 			// pull inward past 2.3 above.
-			float num3 = 3.5f - (transform.position.y + 1.2f - UnityEngine.Camera.main.transform.position.y);
-			Vector3 vector = (Vector3) ((Vector3) (v * ((float) boomForce * num3)) * Time.deltaTime);
-			((Rigidbody) array2[num2].gameObject.GetComponent(typeof(Rigidbody))).AddForce(vector);
+			float num3 = 3.5f - (transform.position.y + 1.2f - Camera.main.transform.position.y);
+			Vector3 vector = v * (boomForce * num3) * Time.deltaTime;
+			array2[num2].gameObject.GetComponent<Rigidbody>().AddForce(vector);
 			}
 		num2++;
 	}
 	Destroy(gameObject);//Destroy bomb
 	// The ragdoll part that was hit must carry RagdollDeath with myparent set.
-	Destroy(((RagdollDeath) collision.gameObject.GetComponent(typeof(RagdollDeath))).myparent);//Destroy ragdoll
+	Destroy(collision.gameObject.GetComponent<RagdollDeath>().myparent);//Destroy ragdoll
 	}
 	}
 
 	public virtual void Bomb()
 	{
 	//http://answers.unity3d.com/questions/5487/how-to-play-with-controller-prefabs-variables-and.html
-	((Renderer) model.GetComponent(typeof(Renderer))).material = ((Controller) controller.GetComponent(typeof(Controller))).bombMaterial;
+	model.GetComponent<Renderer>().material = controller.GetComponent<Controller>().bombMaterial;
 	bomb = true;
 	}
 
@@ -149,8 +149,8 @@ public class StackBlock : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator removeKinematic()
 	{
-	yield return new WaitForSeconds((float) 1);
-	((Rigidbody) GetComponent(typeof(Rigidbody))).isKinematic = false;
+	yield return new WaitForSeconds(1);
+	GetComponent<Rigidbody>().isKinematic = false;
 	}
 
 	public virtual void Main()

@@ -114,8 +114,7 @@ namespace UnityEngine
 			return component;
 		}
 
-		public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
-		public T GetComponent<T>() where T : Component => (T) GetComponent(typeof(T));
+		public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 		public static GameObject Find(string name) => Engine.Live().FirstOrDefault(g => g.name == name);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tag == tag).ToArray();
 
@@ -144,7 +143,6 @@ namespace UnityEngine
 		internal override bool dead => destroyed || gameObject.destroyed;
 		public Transform transform => gameObject.transform;
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
 	}
 
