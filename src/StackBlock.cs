@@ -30,20 +30,20 @@ public class StackBlock : MonoBehaviour
 	public virtual void Start()
 	{
 	//http://answers.unity3d.com/questions/5487/how-to-play-with-controller-prefabs-variables-and.html
-	int n = controller.GetComponent<Controller>().playerLevel;
+	int levelHeavyRatioSafety = controller.GetComponent<Controller>().playerLevel;
 	// Levels past the end of levelHeavyRatio reuse its last entry.
-	if (n >= controller.GetComponent<Controller>().levelHeavyRatio.Length)
+	if (levelHeavyRatioSafety >= controller.GetComponent<Controller>().levelHeavyRatio.Length)
 	{
-	n = controller.GetComponent<Controller>().levelHeavyRatio.Length - 1;
+	levelHeavyRatioSafety = controller.GetComponent<Controller>().levelHeavyRatio.Length - 1;
 	}
 	else
 	{
-	n = controller.GetComponent<Controller>().playerLevel;
+	levelHeavyRatioSafety = controller.GetComponent<Controller>().playerLevel;
 	}
 	// Integer Range excludes the max, so a ratio of 4 makes one block in four heavy. Bombs never
 	// turn heavy.
-	int num = Random.Range(0, controller.GetComponent<Controller>().levelHeavyRatio[n]);
-	if (num == 0 && bomb != true)
+	int heavyRoll = Random.Range(0, controller.GetComponent<Controller>().levelHeavyRatio[levelHeavyRatioSafety]);
+	if (heavyRoll == 0 && bomb != true)
 	{
 	model.GetComponent<Renderer>().material = controller.GetComponent<Controller>().heavyMaterial;
 	GetComponent<Rigidbody>().mass = 15;
@@ -97,14 +97,14 @@ public class StackBlock : MonoBehaviour
 	}
 
 	//Find distance between camera and bomb block
-	float num = Vector3.Distance(transform.position, Camera.main.transform.position);
-	print("VECTOR IS " + num);
+	float distance = Vector3.Distance(transform.position, Camera.main.transform.position);
+	print("VECTOR IS " + distance);
 	//Diamond = 3.5 , ball = 5.8, splash 12, double explo = 17.6
 	if (!markedForBomb)
 	{
 	markedForBomb = true; //so BoomGuy is called only once
 	// Only bombs closer than 6 units to the camera call BoomGuy.
-	if (num < 6)
+	if (distance < 6)
 	{
 	controller.GetComponent<Controller>().BoomGuy();
 	}
@@ -114,22 +114,20 @@ public class StackBlock : MonoBehaviour
 	//explosion spawnIn...
 	explosion.transform.position = transform.position;
 	// Only StackBlocks within 1 unit are pushed, directly away from the bomb.
-	Collider[] array = Physics.OverlapSphere(transform.position, 1);
-	int num2 = 0;
-	Collider[] array2 = array;
-	int length = array2.Length;
-	while (num2 < length)
+	Collider[] colliders = Physics.OverlapSphere(transform.position, 1);
+	int i = 0;
+	while (i < colliders.Length)
 	{
-		if (array2[num2].gameObject.tag == "StackBlock")
+		if (colliders[i].gameObject.tag == "StackBlock")
 			{
-			Vector3 v = (array2[num2].gameObject.transform.position - transform.position);
+			Vector3 direction = colliders[i].gameObject.transform.position - transform.position;
 			// A bomb 1 unit below the camera gives 3.5 - 0.2 = 3.3. Higher bombs push less, and
 			// pull inward past 2.3 above.
-			float num3 = 3.5f - (transform.position.y + 1.2f - Camera.main.transform.position.y);
-			Vector3 vector = v * (boomForce * num3) * Time.deltaTime;
-			array2[num2].gameObject.GetComponent<Rigidbody>().AddForce(vector);
+			float heightFactor = 3.5f - (transform.position.y + 1.2f - Camera.main.transform.position.y);
+			Vector3 push = direction * (boomForce * heightFactor) * Time.deltaTime;
+			colliders[i].gameObject.GetComponent<Rigidbody>().AddForce(push);
 			}
-		num2++;
+		i++;
 	}
 	Destroy(gameObject);//Destroy bomb
 	// The ragdoll part that was hit must carry RagdollDeath with myparent set.
