@@ -287,11 +287,11 @@ public class Controller : MonoBehaviour {
 				levelStackSafety = playerLevel;
 			}
 
-			int level1Safety = playerLevel;
-			if(level1Safety >= material1.Length) {
-				level1Safety = material1.Length - 1;
+			int materialSafety = playerLevel;
+			if(materialSafety >= material1.Length) {
+				materialSafety = material1.Length - 1;
 			} else {
-				level1Safety = playerLevel;
+				materialSafety = playerLevel;
 			}
 
 			GameObject newStack = Instantiate(levelStack[levelStackSafety],towerMaster.transform,false) as GameObject;
@@ -303,7 +303,7 @@ public class Controller : MonoBehaviour {
 				newStack.transform.eulerAngles = new Vector3(newStack.transform.eulerAngles.x, newStack.transform.eulerAngles.y - newStack.GetComponent<StackParent>().rot, newStack.transform.eulerAngles.z);
 
 				foreach(Transform child in newStack.transform) {
-					child.GetComponent<StackBlock>().model.GetComponent<Renderer>().material = material1[level1Safety];
+					child.GetComponent<StackBlock>().model.GetComponent<Renderer>().material = material1[materialSafety];
 
 					if(i == 0) {
 						// This adds 3 per block in the bottom layer, so min, the win threshold, is
@@ -318,7 +318,7 @@ public class Controller : MonoBehaviour {
 				}
 			} else {
 				foreach(Transform child in newStack.transform) {
-					child.GetComponent<StackBlock>().model.GetComponent<Renderer>().material = material2[level1Safety];
+					child.GetComponent<StackBlock>().model.GetComponent<Renderer>().material = material2[materialSafety];
 
 					if(i == 0) {
 						min = min + 3;
@@ -521,18 +521,18 @@ public class Controller : MonoBehaviour {
 	}
 
 	public void ClearBoard() {
-		GameObject[] block = GameObject.FindGameObjectsWithTag("StackBlock");
-		foreach (var bl in block)
+		GameObject[] blocks = GameObject.FindGameObjectsWithTag("StackBlock");
+		foreach (var block in blocks)
 		{
-			if (bl != null)
+			if (block != null)
 			{
 				// Only blocks higher than 2 below the camera are thrown. They are pushed away from
 				// the base, with the vertical part tripled.
-				if(bl.transform.position.y > Camera.main.transform.position.y - 2 ) {
-					Vector3 forceVector = bl.transform.position - basePlatform.transform.position;
+				if(block.transform.position.y > Camera.main.transform.position.y - 2 ) {
+					Vector3 forceVector = block.transform.position - basePlatform.transform.position;
 					forceVector.y = forceVector.y * 3;
-					bl.GetComponent<Rigidbody>().AddForce(forceVector*1500);
-					bl.GetComponent<Rigidbody>().AddTorque(forceVector*1000);
+					block.GetComponent<Rigidbody>().AddForce(forceVector*1500);
+					block.GetComponent<Rigidbody>().AddTorque(forceVector*1000);
 				}
 			}
 		}
