@@ -1,4 +1,4 @@
-// The game's jobs, each on a fresh load of the example's scene with its own save file. Where a block or ragdoll is
+// The game's features, each on a fresh load of the example's scene with its own save file. Where a block or ragdoll is
 // put into a zone, the test stands in for its fall. Taps at (540, 1900) go into the sky and hit nothing.
 using System.IO;
 using System.Linq;
